@@ -87,6 +87,8 @@ public class LevelController : MonoBehaviour
 
         isGameover = true;
 
+        carIndexForBonus = GameData.ActualCarIndex;
+
 		SetResultEvent();
 
         // Distance counts travel in either direction along x from the start; e.g. car at x=130

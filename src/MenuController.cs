@@ -1020,7 +1020,7 @@ public class MenuController : MonoBehaviour
                 // The end text and outro run only after the marker arrives, so the outro starts
                 // when the map animation has finished.
                 if(isGameFinished) {
-                    mapActualPositionText.text = LString.END;
+                    mapActualPositionText.text = TextManager.endText;
                     SetOutro();
                 }
                 else {
