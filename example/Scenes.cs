@@ -95,7 +95,7 @@ public static class Scenes
         menu.settingsWindow = Panel("settingsWindow", canvas, false, 900);
         menu.quitWindow = Panel("quitWindow", canvas, false, 900);
         menu.rateUsWindow = Panel("rateUsWindow", canvas, false, 950);
-        menu.gameFinishedWindow = Panel("gameFinishedWindow", canvas, false, 1000);
+        menu.gameFinishedWindow = Panel("gameFinishedWindow", canvas, false, 0);
         menu.shopWindow = Panel("shopWindow", canvas, false, 1350);
         menu.windowFader = Panel("windowFader", canvas, false, 0, 0);
         menu.menuFader = Panel("menuFader", canvas, false, 0, 0);

@@ -501,7 +501,8 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject go in gameObjects)
-                go.destroyed = true;
+                foreach (Object o in go.components.Prepend<Object>(go))
+                    o.destroyed = true;
             gameObjects.Clear();
             scenes.Clear();
             pendingScene = activeScene = null;
