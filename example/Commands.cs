@@ -78,7 +78,8 @@ public static class Commands
         if (!typeof(Component).IsAssignableFrom(type))
             return null;
         Type componentType = type;
-        return Host.Objects<Component>().Where(c => componentType.IsInstanceOfType(c)).ElementAt(parts.Length > 1 ? int.Parse(parts[1]) : 0);
+        return Host.Objects<Component>().Where(c => componentType.IsInstanceOfType(c)).ElementAtOrDefault(parts.Length > 1 ? int.Parse(parts[1]) : 0)
+            ?? throw new ArgumentException("no live " + name);
     }
 
     /// <summary>A value by a path of fields and properties, e.g. "transform.position".</summary>
