@@ -45,8 +45,6 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public bool loop;
-        public float volume = 1f;
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;

@@ -70,8 +70,6 @@ namespace UnityEngine
             go.transform.root.gameObject.dontDestroy = true;
         }
 
-        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
-
         public static T[] FindObjectsOfType<T>() where T : Object =>
             Host.Objects<T>().Where(o => !(o is Component c) || c.gameObject.activeInHierarchy).ToArray();
 
@@ -128,12 +126,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
-            transform.Subtree().Where(t => includeInactive || t.gameObject.activeInHierarchy)
-                .SelectMany(t => t.gameObject.components.OfType<T>()).ToArray();
-
         public bool CompareTag(string value) => tag == value;
 
         public static GameObject FindGameObjectWithTag(string tag) =>
@@ -147,8 +139,6 @@ namespace UnityEngine
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public bool CompareTag(string value) => gameObject.tag == value;
     }
 
@@ -169,7 +159,6 @@ namespace UnityEngine
         public Transform parent { get => parentTransform; set => SetParent(value); }
         public Transform root => parentTransform == null ? this : parentTransform.root;
         public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         /// <summary>Keeps the world position, as Unity does by default.</summary>
         public void SetParent(Transform newParent)
@@ -244,14 +233,6 @@ namespace UnityEngine
             return coroutine;
         }
 
-        public void StopCoroutine(Coroutine coroutine)
-        {
-            if (coroutine == null)
-                return;
-            coroutine.done = true;
-            coroutines.Remove(coroutine);
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in coroutines)
@@ -282,7 +263,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
     }
 
