@@ -436,7 +436,7 @@ namespace UnityEngine
             Time.unscaledTime += dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
-            foreach (MonoBehaviour b in Behaviours().Where(b => !b.started && Runs(b)))
+            foreach (MonoBehaviour b in Behaviours())
             {
                 if (!b.started && Runs(b))
                 {
