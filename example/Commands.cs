@@ -9,6 +9,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class Commands
 {
@@ -46,9 +47,13 @@ public static class Commands
             case "get":
                 return Format(Resolve(words[1], words[2])) + "\n";
         }
-        object target = Target(words[0], out Type type);
+        object target = Target(words[0], out Type type) ?? throw new ArgumentException("no live " + words[0]);
         MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
             .First(m => m.Name == words[1] && m.GetParameters().Length == words.Length - 2);
+        // As in Unity, a button that is greyed out or hidden takes no tap.
+        if (Scenes.buttons.TryGetValue(type.Name + "." + method.Name, out string field)
+            && type.GetField(field).GetValue(target) is Button button && !(button.interactable && button.gameObject.activeInHierarchy))
+            return field + " takes no tap: it is greyed out or hidden\n";
         object[] args = method.GetParameters()
             .Select((p, i) => Convert.ChangeType(words[i + 2], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
         method.Invoke(target, args);

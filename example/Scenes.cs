@@ -2,6 +2,7 @@
 // garage ("menu", build index 0) and a level scene for each stage ("level1-1" to "level4-3",
 // build indices 1 to 12). Art is a blank placeholder. Program and the tests build them through here.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using TMPro;
@@ -11,6 +12,20 @@ using UnityEngine.UI;
 public static class Scenes
 {
     static readonly int[] topLevels = { 8, 3, 3, 10, 8, 3, 6, 6 };
+
+    /// <summary>The button whose tap runs each handler that the game greys out or hides, as the
+    /// scene's onClick entries join them: "Component.Method" to the component's field.</summary>
+    public static readonly Dictionary<string, string> buttons = new Dictionary<string, string>
+    {
+        ["MenuController.BuyUpgrade"] = "upgradeWindowBuyButton",
+        ["MenuController.OnAdButtonClick"] = "adButton",
+        ["MenuController.MapOut"] = "mapGarageBtn",
+        ["ShopController.ClaimBonus"] = "claimButton",
+        ["ShopController.BuyCashDoubler"] = "cashDoublerButton",
+        ["TypeWriterEffect.SkipWriting"] = "skipButton",
+        ["LevelUIController.OnAdsButtonClick"] = "resScrn_adButton",
+        ["LevelUIController.BackToGarageFromResultScreen"] = "resScrn_garageButton",
+    };
 
     public static void Register()
     {
@@ -147,7 +162,8 @@ public static class Scenes
         shop.largePackCoins = 35000;
         shop.purchasedColor = Color.black;
         shop.buttonColor = Color.white;
-        shop.menuNotificationIcon = Make("menuNotificationIcon", shopButton);
+        shop.menuNotificationIcon = Make("menuNotificationIcon", shopButton, false);
+        shop.shopNotificationIcon = Make("shopNotificationIcon", menu.shopWindow, false);
         Fill(shop, name => menu.shopWindow);
 
         texts.shopController = shop;

@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Drives the car along x by its rigidbody's velocity: gas speeds it up towards maxSpeed while
-/// fuel lasts, the turbo lets it pass maxSpeed while turbo lasts, and the lean buttons tilt it.
+/// fuel lasts, the turbo lets it pass maxSpeed while turbo lasts and the gas drives it, and the
+/// lean buttons tilt it.
 /// </summary>
 public class CarController : MonoBehaviour
 {
@@ -92,7 +93,8 @@ public class CarController : MonoBehaviour
             }
         }
 
-        if (isTurboEnabled)
+        // The turbo boosts only the gas, so nothing moves the car before GasDown starts the timer.
+        if (isTurboEnabled && targetSpeed > 0)
         {
             targetSpeed = maxSpeed * turboSpeedRate;
             turboAmount -= turboUse * Time.fixedDeltaTime;

@@ -26,8 +26,6 @@ public class GameController : MonoBehaviour
         // Before any label is set: MenuTextController.Awake reads the texts.
         TextManager.InitLanguage();
         CoinManager.coinDoubler = PlayerPrefs.GetInt("coinDoubler", 1);
-        // The store keeps no receipt here, so the saved doubler also marks the shop's button.
-        UnityIAP.cashDoublerPurchased = CoinManager.coinDoubler == 2;
     }
 
     /// <summary>

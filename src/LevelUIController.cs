@@ -529,10 +529,10 @@ public class LevelUIController : MonoBehaviour
         resScrn_adRewardText.text = "0" + TextManager.coinTMP;
 
         // The differences are taken here from LevelController's raw values, before
-        // AnimateResultScreen converts averageSpeed.
+        // AnimateResultScreen converts averageSpeed; the speed's is converted to km/h as its row is.
         distanceDiff = LevelController.distance - LevelController.bestDistance;
         zombiesHitDiff = LevelController.zombiesHit - LevelController.mostZombiesHit;
-        avgSpeedDiff = LevelController.averageSpeed - LevelController.bestAverageSpeed;
+        avgSpeedDiff = (LevelController.averageSpeed - LevelController.bestAverageSpeed) * 2.2f;
 
         // Only positive differences get a "+" prefix. Negative values already carry their own
         // minus sign when shown.

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// A trigger on the road. Run into by the car or shot by the gun, it counts once into the run's
-/// zombies and coins, slows the car and is gone.
+/// zombies and coins and is gone; only running into it slows the car.
 /// </summary>
 public class Zombie : MonoBehaviour
 {
@@ -13,7 +13,10 @@ public class Zombie : MonoBehaviour
     private void OnTriggerEnter2D(Collider2D collision)
     {
         if (collision.gameObject.layer == 8)
+        {
+            LevelController.Instance.carController.ZombieHit();
             Hit();
+        }
     }
 
     public void Hit()
@@ -24,7 +27,6 @@ public class Zombie : MonoBehaviour
         isHit = true;
         LevelController.zombiesHit++;
         LevelController.zombieCoins += coins;
-        LevelController.Instance.carController.ZombieHit();
         gameObject.SetActive(false);
     }
 }

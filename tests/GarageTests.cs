@@ -276,6 +276,8 @@ public class GarageTests
         NotificationParams reminder = Assert.Single(NotificationManager.scheduled);
         Assert.Equal(TimeSpan.FromHours(24), reminder.Delay);
         Assert.Equal(TextManager.dailyBonusNotificationText.ToLowerInvariant(), reminder.Title);
+        Garage();
+        Assert.False(Shop.menuNotificationIcon.activeSelf || Shop.shopNotificationIcon.activeSelf);
         PlayerPrefs.SetString("playDate", Yesterday());
         Garage();
         Play.Run("MenuController ShopWindowIn\nwait 1");
@@ -310,7 +312,7 @@ public class GarageTests
         Restart();
         Play.Run("MenuController ShopWindowIn\nwait 1");
         Assert.Equal(2, CoinManager.coinDoubler);
-        Assert.Equal("PURCHASED", Shop.cashDoublerBtnText.text);
+        Assert.True(Shop.cashDoublerButton.interactable);
         Play.Run("MenuController PlayButtonPressed\nwait 1\nLevelUIController GasDown\nwait 30\nLevelUIController SkipResultScreenAnimation");
         Assert.Equal("200" + Coin, Play.Text("resScrn_distanceCoinsText"));
     }
@@ -486,6 +488,19 @@ public class GarageTests
     }
 
     [Fact]
+    public void Tap_GreyedOutBuyRefusedAndCostsNothingStaticClassNoTarget()
+    {
+        Play.Start();
+        CoinManager.Buy(200);
+        Play.Run("UpgradeUIObject#4 OnClick\nwait 1");
+        Assert.Equal("upgradeWindowBuyButton takes no tap: it is greyed out or hidden\n", Commands.Execute("MenuController BuyUpgrade"));
+        Assert.Equal(100, CoinManager.coins);
+        Assert.Equal(0, GameData.GetCarUpgradeLevel(0, 4));
+        Assert.Equal("no live CoinManager", Assert.Throws<ArgumentException>(() => Commands.Execute("CoinManager AddCoins 1500")).Message);
+        Assert.Equal(100, CoinManager.coins);
+    }
+
+    [Fact]
     public void CoinManager_EnoughCoinsKeptAfterRestartDoublerFromSave()
     {
         Play.Start();
@@ -535,7 +550,7 @@ public class GarageTests
         for (int day = 0; day < 3; day++)
         {
             int before = CoinManager.coins;
-            Play.Run("ShopController ClaimBonus");
+            Play.Run("MenuController ShopWindowIn\nwait 1\nShopController ClaimBonus");
             bonuses.Add(CoinManager.coins - before);
             PlayerPrefs.SetString("playDate", Yesterday());
             Restart();

@@ -81,7 +81,11 @@ public class LevelTests
         Quaternion speedHand = UI.speedHand.rotation, fuelHand = UI.fuelHand.rotation, turboHand = UI.turboHand.rotation;
         float wallX = Host.Objects<Transform>().First(t => t.name == "LeftWall").position.x;
 
-        Play.Run("LevelUIController GasDown\nwait 5");
+        Vector3 start = Car.transform.position;
+        Play.Run("LevelUIController TurboDown\nwait 1");
+        Assert.Equal(start, Car.transform.position);
+        Assert.Equal(Car.maxTurboAmount, Car.turboAmount);
+        Play.Run("LevelUIController TurboUp\nLevelUIController GasDown\nwait 5");
         Assert.Equal(19f, Car._rigidbody2D.velocity.x, 2);
         Assert.True(Car.fuelAmount < Car.maxFuelAmount);
         Assert.True(Cam.orthographicSize > 5f);
@@ -123,8 +127,9 @@ public class LevelTests
         Assert.False(Play.Active("zombie1"));
 
         GameData.SetUpgradeLevels(0, new[] { 0, 0, 0, 1 });
-        Play.Run("LevelUIController RestartGame\nwait 1\nLevelUIController GasDown\nwait 3");
+        Play.Run("LevelUIController RestartGame\nwait 1\nLevelUIController GasDown\nwait 3.5");
         Assert.True(Car.gun.bullets < 5);
+        Assert.Equal(15f, Car._rigidbody2D.velocity.x, 2);
         Assert.Equal(5 - Car.gun.bullets, LevelController.zombiesHit);
         Assert.Equal(Car.gun.bullets.ToString(), UI.bulletCounterText.text);
         Play.Run("wait 10");
@@ -256,6 +261,7 @@ public class LevelTests
         Play.Run("LevelUIController SkipResultScreenAnimation");
         Assert.Equal("200 m", Play.Text("resScrn_distanceText"));
         Assert.Equal("+200 m", Play.Text("resScrn_distanceDiffText"));
+        Assert.Equal("+" + Play.Text("resScrn_averageSpeedText"), Play.Text("resScrn_averageSpeedDiffText"));
         Assert.Equal(1f, UI.resScrn_distanceBar.fillAmount, 3);
         Assert.Equal("0", Play.Text("resScrn_zombiesHitText"));
         Assert.Equal(total + " <sprite=0>", Play.Text("resScrn_totalCoinsText"));
