@@ -48,6 +48,7 @@ public class CheckpointUIObject : MonoBehaviour
 
     public void AnimateCheckPoint(float delay)
     {
-        LeanTween.value(this.gameObject, checkpointImage.color, checkpointColor, 0.4f);
+        LeanTween.value(this.gameObject, checkpointImage.color, checkpointColor, 0.4f)
+            .setOnUpdate((Color color) => checkpointImage.color = color).setDelay(delay);
     }
 }

@@ -724,7 +724,9 @@ public class LevelUIController : MonoBehaviour
         resScrn_garageButtonText.color = temp;
 
         // This cancels every tween, including the glare loop, which is why StartAdBtnAnimation is
-        // called again at the end.
+        // called again at the end. A running glare is put back to its start first.
+        if (LeanTween.isTweening(adButtonGlareRT.gameObject))
+            StopAdBtnAnimation();
         LeanTween.cancelAll();
 
         if (isAfterAd)
@@ -979,6 +981,8 @@ public class LevelUIController : MonoBehaviour
     {
         isSlowSpeedWarningOnScreen = false;
 
+        // Its fades are cancelled, so they cannot hide a later warning that reuses the slot.
+        LeanTween.cancel(warningTexts[tooSlowTextId].gameObject);
         warningTexts[tooSlowTextId].gameObject.SetActive(false);
         Color textColor = warningTexts[tooSlowTextId].color;
         textColor.a = 0;
@@ -1017,7 +1021,7 @@ public class LevelUIController : MonoBehaviour
                 warningTexts[i].gameObject.SetActive(true);
                 // The loop breaks right after this, so the i captured by these callbacks keeps
                 // this slot's index.
-                LeanTween.value(0, 1, 0.2f).setOnUpdate((float alpha) => 
+                LeanTween.value(warningTexts[i].gameObject, 0, 1, 0.2f).setOnUpdate((float alpha) => 
                 {
                     textColor.a = alpha;
                     warningTexts[i].color = textColor;
@@ -1028,7 +1032,7 @@ public class LevelUIController : MonoBehaviour
                     {
                         // The text fades in over 0.2 s, holds for 2.5 s, then fades out over 0.2
                         // s.
-                        LeanTween.value(1, 0, 0.2f).setOnUpdate((float alpha) =>
+                        LeanTween.value(warningTexts[i].gameObject, 1, 0, 0.2f).setOnUpdate((float alpha) =>
                         {
                             textColor.a = alpha;
                             warningTexts[i].color = textColor;

@@ -524,15 +524,6 @@ public class MenuController : MonoBehaviour
             upgradeUIObjects[i].SetUpgradePriceColor();
         }
 
-        // In the tutorial, buying closes the window by itself and unlocks the play button as the
-        // next step.
-        if(GameData.ShowTutorial) {
-            UpgradeUIObjPressed(prevUgradeIdx);
-            upgradeUIObjects[prevUgradeIdx].DeactivateUpgrade();
-            canClickOnPlay = true;
-            buyButtonTutorialArrowsParenth.SetActive(false);
-        }
-
         // Turbo and gun animate only when their first level is bought; armour counts every
         // purchase so its animation can show how many pieces were added.
         if(prevUgradeIdx == 0 && GameData.GetCarUpgradeLevel(actualCarIdx, prevUgradeIdx) == 1) {//turbo
@@ -556,6 +547,15 @@ public class MenuController : MonoBehaviour
         // while any of them is pending.
         if(animateTurbo || animateWheels || animateArmore || animateGun) {
             animateCardown = false;
+        }
+
+        // In the tutorial, buying closes the window by itself, which plays the part animation set
+        // above, and unlocks the play button as the next step.
+        if(GameData.ShowTutorial) {
+            UpgradeUIObjPressed(prevUgradeIdx);
+            upgradeUIObjects[prevUgradeIdx].DeactivateUpgrade();
+            canClickOnPlay = true;
+            buyButtonTutorialArrowsParenth.SetActive(false);
         }
     }
 

@@ -21,10 +21,12 @@ public class LTDescr
     internal int repeat = 1;
     Action onStart, onComplete;
     Action<float> onUpdate;
+    internal Action<Color> onColorUpdate;
 
     public LTDescr setDelay(float delay) { this.delay = delay; return this; }
     public LTDescr setOnStart(Action onStart) { this.onStart = onStart; return this; }
     public LTDescr setOnUpdate(Action<float> onUpdate) { this.onUpdate = onUpdate; return this; }
+    public LTDescr setOnUpdate(Action<Color> onUpdate) { onColorUpdate = onUpdate; return this; }
     public LTDescr setOnComplete(Action onComplete) { this.onComplete = onComplete; return this; }
     public LTDescr setEase(LeanTweenType ease) { this.ease = ease; return this; }
     public LTDescr setLoopPingPong() { pingPong = true; return this; }
@@ -188,7 +190,12 @@ public class LeanTween
         return tween;
     }
 
-    public static LTDescr value(GameObject go, Color from, Color to, float time) => Add(go, time);
+    public static LTDescr value(GameObject go, Color from, Color to, float time)
+    {
+        LTDescr tween = Add(go, time);
+        tween.apply = r => tween.onColorUpdate?.Invoke(Color.Lerp(from, to, r));
+        return tween;
+    }
 
     public static LTDescr delayedCall(float delay, Action callback) => delayedCall(null, delay, callback);
 

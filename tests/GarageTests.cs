@@ -126,6 +126,9 @@ public class GarageTests
         Vector2 before = arrow.anchoredPosition;
         Play.Run("wait 0.1");
         Assert.NotEqual(before, arrow.anchoredPosition);
+        Menu.upgradeTutorialArrowsParenth.SetActive(false);
+        Assert.Equal(before.y, arrow.anchoredPosition.y, 3);
+        Menu.upgradeTutorialArrowsParenth.SetActive(true);
         Play.Run("UpgradeUIObject#0 OnClick\nwait 1");
         Assert.False(Shown(Menu.upgradeInfoWindow));
         Play.Run("UpgradeUIObject#4 OnClick\nwait 1\nMenuController CloseActualWindow\nwait 1");
@@ -359,6 +362,13 @@ public class GarageTests
         Assert.Equal(5, Menu.checkpointUIObjects.Count(c => c.checkpointImage.color.Equals(c.checkpointColor)));
         Assert.Equal(Checkpoint(4), Menu.actualCheckpointMarker.transform.position);
         Assert.Equal(new[] { false, false, true, true }, Menu.mapCarUIObjects.Select(c => Shown(c.lockImg)));
+        CheckpointUIObject next = Menu.checkpointUIObjects[5];
+        Color unreached = next.checkpointImage.color;
+        next.AnimateCheckPoint(0.5f);
+        Play.Run("wait 0.4");
+        Assert.Equal(unreached, next.checkpointImage.color);
+        Play.Run("wait 0.6");
+        Assert.Equal(next.checkpointColor.r, next.checkpointImage.color.r, 3);
         Play.Run("MenuController MapOut\nwait 1.5");
         Assert.False(Menu.map.activeSelf || Menu.mapElements.activeSelf);
     }
