@@ -204,10 +204,10 @@ public class LevelUIController : MonoBehaviour
         // GameData ids start at 1, but the distance lookups take ids that start at 0.
         int levelId = GameData.ActualLevelId - 1;
         int sectionId = GameData.ActualSectionId - 1;
-        float xxx = GameData.GetStageDistance(levelId);
+        float stageDistance = GameData.GetStageDistance(levelId);
         distanceBarLength = distanceBar.GetComponent<RectTransform>().rect.width;
         // Bar width per metre of the whole stage. For example, 600 px / 3000 m = 0.2 px per metre.
-        float meterLength = distanceBarLength / xxx;
+        float meterLength = distanceBarLength / stageDistance;
 
         distanceBar.fillAmount = 0;
         distanceBarActualDistanceMarker.anchoredPosition = Vector2.zero;
@@ -254,14 +254,14 @@ public class LevelUIController : MonoBehaviour
         sectionLevelBarLengthRate = distance / distanceBarLength;
         // Bar pixels per metre of this section only. The best-distance marker uses this scale
         // because the stored best distance is measured within the section.
-        float meterLength1 = distance / sectionLength;
+        float sectionMeterLength = distance / sectionLength;
         distanceBarActualDistanceMarker.anchoredPosition = new Vector2(distanceBar.fillAmount * distanceBarLength, 0);
 
         // Setting up best distance marker
         float bestDist = GameData.GetBestDistance(GameData.ActualLevelId, GameData.ActualSectionId);
         // The marker is placed relative to the section start, which is where the actual-distance
         // marker sits at this point.
-        bestDistanceMarker.anchoredPosition = new Vector2(distanceBarActualDistanceMarker.anchoredPosition.x + bestDist * meterLength1, 0);
+        bestDistanceMarker.anchoredPosition = new Vector2(distanceBarActualDistanceMarker.anchoredPosition.x + bestDist * sectionMeterLength, 0);
 
 
         print("section length: " + (LevelController.Instance.finishPosition.position.x - LevelController.Instance.startPosition.position.x));

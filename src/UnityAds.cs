@@ -52,9 +52,9 @@ public class UnityAds : MonoBehaviour {
 
                     int reward = CoinManager.menuAdReward;
                     if (PlayerPrefs.HasKey("menuAdReward")) {
-                        int ek = PlayerPrefs.GetInt("menuAdReward");
-                        if (ek > reward)
-                            reward = ek;
+                        int saveAdReward = PlayerPrefs.GetInt("menuAdReward");
+                        if (saveAdReward > reward)
+                            reward = saveAdReward;
                     }
 
                     CoinManager.AddCoins(reward);
