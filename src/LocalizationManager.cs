@@ -30,7 +30,7 @@ public class LocalizationManager{
 		unityLanguages.Add("Portuguese", "pt");
 	}
 
-	public static LocalizationManager i
+	public static LocalizationManager Instance
 	{
 		get
 			{

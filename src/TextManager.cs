@@ -77,11 +77,11 @@ public class TextManager : MonoBehaviour
         {
             languageIdx = PlayerPrefs.GetInt("languageIdx");
             // A stored index outside 0..5 throws IndexOutOfRangeException.
-            LocalizationManager.i.init(languages[languageIdx]);
+            LocalizationManager.Instance.init(languages[languageIdx]);
         }
         else
         {
-            LocalizationManager.i.init(LocalizationManager.GetApplicationSystemLanguage().ToString());
+            LocalizationManager.Instance.init(LocalizationManager.GetApplicationSystemLanguage().ToString());
             // Unsupported device languages map to 0, matching the English fallback in
             // LocalizationManager.init.
             languageIdx = GetLanguageIndex(LocalizationManager.GetApplicationSystemLanguage().ToString());
@@ -126,7 +126,7 @@ public class TextManager : MonoBehaviour
     private static string GetText(string id)
     {
         // Every text is upper-cased; a missing key becomes an empty string.
-        return LocalizationManager.i.GetText(id).ToUpper();
+        return LocalizationManager.Instance.GetText(id).ToUpper();
     }
 
     /// <summary>
@@ -135,7 +135,7 @@ public class TextManager : MonoBehaviour
     /// </summary>
     public static void ChangeLanguage(int languageId)
     {
-        LocalizationManager.i.init(languages[languageId]);
+        LocalizationManager.Instance.init(languages[languageId]);
         LoadTexts();
     }
 

@@ -533,10 +533,10 @@ public class GarageTests
         Play.Start(true, "ja-JP");
         Assert.Equal("PLAY", Play.Text("playText"));
         Assert.Equal(0, TextManager.languageIdx);
-        LocalizationManager.i.init("Klingon");
-        Assert.Equal("Play", LocalizationManager.i.GetText(LString.PLAY));
-        Assert.Equal("", LocalizationManager.i.GetText("NO_SUCH_ID"));
-        Assert.Equal("", LocalizationManager.i.GetText("xx", LString.PLAY));
+        LocalizationManager.Instance.init("Klingon");
+        Assert.Equal("Play", LocalizationManager.Instance.GetText(LString.PLAY));
+        Assert.Equal("", LocalizationManager.Instance.GetText("NO_SUCH_ID"));
+        Assert.Equal("", LocalizationManager.Instance.GetText("xx", LString.PLAY));
     }
 
     [Fact]
