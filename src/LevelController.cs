@@ -206,7 +206,7 @@ public class LevelController : MonoBehaviour
             GameData.SetBestAvgSpeed(averageSpeed, levelId, sectionId);
         }
 
-        mostZombiesHit = (int)GameData.GetMostZombiesHit(levelId, sectionId);
+        mostZombiesHit = GameData.GetMostZombiesHit(levelId, sectionId);
 
         if (zombiesHit > mostZombiesHit)
         {

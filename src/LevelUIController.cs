@@ -458,12 +458,12 @@ public class LevelUIController : MonoBehaviour
 
         // After 0.5 s the total counts up to double while the ad reward counts down to zero, both
         // over 1 s.
-        LeanTween.value((float)totalCoins, totalCoins * 2, 1.0f).setOnUpdate((float ttlCoins) =>
+        LeanTween.value(totalCoins, totalCoins * 2, 1.0f).setOnUpdate((float ttlCoins) =>
         {
             resScrn_totalCoinsText.text = (int)ttlCoins + TextManager.coinTMP;
         }).setDelay(0.5f);
 
-        LeanTween.value((float)totalCoins, 0, 1.0f).setOnUpdate((float ttlCoins) =>
+        LeanTween.value(totalCoins, 0, 1.0f).setOnUpdate((float ttlCoins) =>
         {
             resScrn_adRewardText.text = "+" + (int)ttlCoins + TextManager.coinTMP;
         }).setDelay(0.5f);

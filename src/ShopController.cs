@@ -226,12 +226,9 @@ public class ShopController : MonoBehaviour {
 
         NotificationManager.Cancel(1);
 
-        var delay = TimeSpan.FromHours(24f);
-        double time = delay.TotalSeconds;
-
         var notificationParams = new NotificationParams {
             Id = 1,
-            Delay = TimeSpan.FromSeconds(time),
+            Delay = TimeSpan.FromHours(24f),
             Title = TextManager.dailyBonusNotificationText.ToLowerInvariant(),
             Message = TextManager.dontMissTheChanceText.ToLowerInvariant(),
             Ticker = string.Empty,

@@ -20,7 +20,7 @@ public class TutorialArrowAnimation : MonoBehaviour
             originalPositions[i] = arrows[i].anchoredPosition;
         }
         LeanTween.move(arrows[0], originalPositions[0] - distance, speed).setLoopPingPong();
-        LeanTween.move(arrows[1], originalPositions[1] + distance, speed).setLoopPingPong(); ;
+        LeanTween.move(arrows[1], originalPositions[1] + distance, speed).setLoopPingPong();
     }
 
     private void OnDisable()
