@@ -50,7 +50,7 @@ public class UpgradeUIObject : MonoBehaviour
         //Set upgrade price text
         if (!GameData.CanUpgradeCar(GameData.ActualCarIndex, upgradeIndex))
         {
-            upgradePriceText.text = "MAX";
+            upgradePriceText.text = TextManager.maxText;
             Color temp = upgradePriceText.color;
             temp.a = 0.5f;
             upgradePriceText.color = temp;
