@@ -1,4 +1,4 @@
-// Issue 7: the garage's jobs, each run from the start through the example's scenes and commands,
+// The garage's jobs, each run from the start through the example's scenes and commands,
 // then the rules they rest on.
 using System;
 using System.Collections.Generic;

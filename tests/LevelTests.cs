@@ -1,4 +1,4 @@
-// The level's jobs (issue "Level: every job works from the start"), played through the example's
+// The level's jobs, played through the example's
 // scenes and commands: Play in the garage, then the HUD's handlers.
 using System.Linq;
 using UnityEngine;
